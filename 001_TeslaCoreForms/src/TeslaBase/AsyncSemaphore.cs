@@ -1,0 +1,33 @@
+using System.Threading;
+
+namespace TeslaCoreForms.TeslaBase
+{
+    /// <summary>
+    /// A process-wide gate with a single slot. Every GET and POST in the app waits on it, so only
+    /// one request to the service is in flight at a time.
+    /// </summary>
+    public class AsyncSemaphore
+    {
+        private SemaphoreSlim _semaphore;
+        private static AsyncSemaphore _instance;
+
+        public SemaphoreSlim Semaphore { get => _semaphore; }
+
+        public static AsyncSemaphore Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new AsyncSemaphore();
+                }
+                return _instance;
+            }
+        }
+
+        private AsyncSemaphore()
+        {
+            _semaphore = new SemaphoreSlim(1, 1);
+        }
+    }
+}

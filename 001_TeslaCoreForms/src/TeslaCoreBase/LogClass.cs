@@ -1,0 +1,15 @@
+using Xamarin.Essentials;
+
+namespace TeslaCoreForms.TeslaCoreBase
+{
+    /// <summary>
+    /// Categories for sorting log entries.
+    /// </summary>
+    public enum LogClass
+    {
+        exception,
+        logic,
+        unexpected,
+        performance
+    }
+}
