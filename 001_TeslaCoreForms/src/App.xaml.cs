@@ -60,15 +60,15 @@ namespace TeslaCoreForms
                 VehicleManager.Instance.VehicleCommandEvent += Instance_VehicleCommandEvent;
                 WarningsManager.Instance.MessageEvent += Instance_MessageEvent;
                 LocationManager.Instance.Init();
-                Dispatcher.Instance.MessageEvent += Instance_MessageEvent;
-                Dispatcher.Instance.DispatcherRefreshEvent += Instance_DispatcherRefreshEvent;
-                Dispatcher.Instance.LoginRequiredEvent += Instance_LoginRequiredEvent;
+                TeslaBase.Dispatcher.Instance.MessageEvent += Instance_MessageEvent;
+                TeslaBase.Dispatcher.Instance.DispatcherRefreshEvent += Instance_DispatcherRefreshEvent;
+                TeslaBase.Dispatcher.Instance.LoginRequiredEvent += Instance_LoginRequiredEvent;
 
                 // This is not awaited, so init returns while polling keeps running on the thread
                 // pool.
                 Task.Run(async () =>
                 {
-                    await Dispatcher.Instance.DoPollWork();
+                    await TeslaBase.Dispatcher.Instance.DoPollWork();
                 });
                 _isinitialized = true;
             }
@@ -249,7 +249,7 @@ namespace TeslaCoreForms
             // After ConfigureAwait(false) the rest may run off the UI thread. That is why the
             // toast is posted to the main thread.
             await MainPage.Navigation.PopModalAsync().ConfigureAwait(false);
-            if (result.action == ButtonAction.Confirm)
+            if (result.action == LoginAction.ok)
             {
                 if (result.usetoken)
                 {

@@ -48,7 +48,7 @@ namespace TeslaCoreForms.TeslaBase
         {
             switch (answer.commandanswertype) {
                 
-                    case CommandAnswerType.postcommandanswer:
+                    case CommandAnswerType.commandanswer:
 
                         if (answer.result == true)
                         {

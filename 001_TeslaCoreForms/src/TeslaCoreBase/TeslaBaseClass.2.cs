@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using System.Net.Http;
-using System.Web.Services;
 using TeslaCoreForms.TeslaBase;
 
 namespace TeslaCoreForms.TeslaCoreBase

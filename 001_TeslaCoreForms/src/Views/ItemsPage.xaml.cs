@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using TeslaCoreForms.Views;
 using System.ComponentModel;
-using static TeslaCoreForms.TeslaCoreBase;
+using TeslaCoreForms.TeslaCoreBase;
 
 namespace TeslaCoreForms.Views
 {
