@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace TeslaCoreForms.Tests
+{
+    /// <summary>
+    /// Runs the phone (stubs/Device) as its own process with its own data folder and drives the app
+    /// through its typed commands.
+    /// </summary>
+    public sealed class DeviceSession : IDisposable
+    {
+        private readonly Process _process;
+        private readonly List<string> _lines = new List<string>();
+        private int _marks;
+
+        public string DataFolder { get; }
+        public string Documents => Path.Combine(DataFolder, "Documents");
+
+        public static string RepoRoot
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "TeslaCoreForms.slnx")))
+                    dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+
+        public DeviceSession(string ownerApiAddress = null, string dataFolder = null)
+        {
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "teslacore-test-" + Guid.NewGuid().ToString("N"));
+            string config = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+            var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(RepoRoot, "stubs", "Device", "bin", config, "net10.0", "Device.dll")}\" --data \"{DataFolder}\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            if (ownerApiAddress != null)
+                psi.Environment["OWNER_API_ADDRESS"] = ownerApiAddress;
+            _process = Process.Start(psi);
+            _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add(e.Data); Monitor.PulseAll(_lines); } };
+            _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add("[stderr] " + e.Data); Monitor.PulseAll(_lines); } };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            WaitFor("[device] started", 30);
+        }
+
+        public string Output { get { lock (_lines) return string.Join("\n", _lines); } }
+
+        public int LineCount { get { lock (_lines) return _lines.Count; } }
+
+        /// <summary>Sends one command and returns what it printed (up to a marker command's answer).</summary>
+        public string Send(string command)
+        {
+            string mark = "mark" + (++_marks);
+            int from = LineCount;
+            _process.StandardInput.WriteLine(command);
+            _process.StandardInput.WriteLine(mark);
+            _process.StandardInput.Flush();
+            string end = "unknown command: " + mark;
+            WaitFor(end, 30, from);
+            lock (_lines)
+            {
+                var got = _lines.Skip(from).TakeWhile(l => l != end).Where(l => !l.StartsWith("[")).ToList();
+                return string.Join("\n", got);
+            }
+        }
+
+        public string Show() => Send("show");
+
+        /// <summary>Waits until a line printed after line 'from' contains the text.</summary>
+        public string WaitFor(string text, int seconds, int from = 0)
+        {
+            DateTime until = DateTime.Now.AddSeconds(seconds);
+            lock (_lines)
+            {
+                while (true)
+                {
+                    string hit = _lines.Skip(from).FirstOrDefault(l => l.Contains(text));
+                    if (hit != null)
+                        return hit;
+                    TimeSpan left = until - DateTime.Now;
+                    if (left <= TimeSpan.Zero)
+                        Assert.Fail($"no '{text}' within {seconds} s; output:\n" + string.Join("\n", _lines));
+                    Monitor.Wait(_lines, left);
+                }
+            }
+        }
+
+        /// <summary>Sends show until the screen holds the text.</summary>
+        public string ShowUntil(string text, int seconds)
+        {
+            DateTime until = DateTime.Now.AddSeconds(seconds);
+            while (true)
+            {
+                string screen = Show();
+                if (screen.Contains(text))
+                    return screen;
+                if (DateTime.Now > until)
+                    Assert.Fail($"screen never showed '{text}'; last screen:\n{screen}\noutput:\n{Output}");
+                Thread.Sleep(300);
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                if (!_process.HasExited)
+                {
+                    _process.StandardInput.WriteLine("quit");
+                    if (!_process.WaitForExit(3000))
+                        _process.Kill(true);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            try { Directory.Delete(DataFolder, true); } catch (Exception) { }
+        }
+    }
+}
