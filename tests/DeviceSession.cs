@@ -17,6 +17,7 @@ namespace TeslaCoreForms.Tests
         private readonly Process _process;
         private readonly List<string> _lines = new List<string>();
         private int _marks;
+        private readonly bool _ownsFolder;
 
         public string DataFolder { get; }
         public string Documents => Path.Combine(DataFolder, "Documents");
@@ -34,6 +35,7 @@ namespace TeslaCoreForms.Tests
 
         public DeviceSession(string ownerApiAddress = null, string dataFolder = null)
         {
+            _ownsFolder = dataFolder == null;
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "teslacore-test-" + Guid.NewGuid().ToString("N"));
             string config = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
             var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(RepoRoot, "stubs", "Device", "bin", config, "net10.0", "Device.dll")}\" --data \"{DataFolder}\"")
@@ -110,6 +112,19 @@ namespace TeslaCoreForms.Tests
             }
         }
 
+        /// <summary>Signs in through the login dialog and waits for the first car on the Tops tab.</summary>
+        public string SignIn(string email, string password)
+        {
+            ShowUntil("== LoginDialog ==", 20);
+            Send("type Loginname " + email);
+            Send("type Password " + password);
+            Send("tap OK");
+            return ShowUntil("Label Vin: 5YJ", 20);
+        }
+
+        /// <summary>The VIN the Tops tab shows: the current car.</summary>
+        public static string Vin(string screen) => screen.Split('\n').First(l => l.StartsWith("Label Vin: ")).Substring(11);
+
         public void Dispose()
         {
             try
@@ -124,7 +139,8 @@ namespace TeslaCoreForms.Tests
             catch (Exception)
             {
             }
-            try { Directory.Delete(DataFolder, true); } catch (Exception) { }
+            if (_ownsFolder)
+                try { Directory.Delete(DataFolder, true); } catch (Exception) { }
         }
     }
 }

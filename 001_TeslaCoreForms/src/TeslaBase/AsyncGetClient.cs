@@ -14,7 +14,8 @@ namespace TeslaCoreForms.TeslaBase
     /// </summary>
     public class AsyncGetClient
     {
-        public static readonly String _apiaddress = "https://owner-api.teslamotors.com/";
+        // The environment variable OWNER_API_ADDRESS (with its trailing /) points every call at another server.
+        public static readonly String _apiaddress = Environment.GetEnvironmentVariable("OWNER_API_ADDRESS") ?? "https://owner-api.teslamotors.com/";
         private HttpClient _httpClient;
         private static AsyncGetClient _instance;
 

@@ -15,7 +15,7 @@ namespace TeslaCoreForms.TeslaBase
     /// </summary>
     public class AsyncPostClient
     {
-        public static readonly String _apiaddress = "https://owner-api.teslamotors.com/";
+        public static readonly String _apiaddress = AsyncGetClient._apiaddress;
         private HttpClient _httpClient;
         private static AsyncPostClient _instance;
         private static AsyncPostClient _bti;

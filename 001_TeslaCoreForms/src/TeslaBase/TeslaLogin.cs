@@ -99,7 +99,7 @@ namespace TeslaCoreForms.TeslaBase
                             hc.Timeout = TimeSpan.FromSeconds(10);
                             hc.DefaultRequestHeaders.Add("User-Agent", USER_AGENT);
                             hc.DefaultRequestHeaders.Add("Authorization", $"Bearer {token}");
-                            HttpResponseMessage resp = await hc.GetAsync("https://owner-api.teslamotors.com/api/1/vehicles").ConfigureAwait(false);
+                            HttpResponseMessage resp = await hc.GetAsync(AsyncGetClient._apiaddress + "api/1/vehicles").ConfigureAwait(false);
 
                             // Only a success is timestamped. Failures are retried on the next
                             // call, while a success is reused for 10 minutes.
