@@ -122,6 +122,29 @@ namespace TeslaCoreForms.Tests
             return ShowUntil("Label Vin: 5YJ", 20);
         }
 
+        /// <summary>Wakes both cars (so both have data and traces), signs in and returns the current car's VIN.</summary>
+        public string SignInOnline(OwnerApi.OwnerApiServer server)
+        {
+            foreach (string id in new[] { "1492931337155540", "2252185042117360" })
+                Post(server, "api/1/vehicles/" + id + "/wake_up");
+            string vin = Vin(SignIn(server.Email, server.Password));
+            ShowUntil("Label Status: online", 20);
+            ShowUntil("Label SoftwareVersion: 20", 10);
+            return vin;
+        }
+
+        /// <summary>What happens to the car outside the app: a command from elsewhere or the world's endpoints.</summary>
+        public static string Post(OwnerApi.OwnerApiServer server, string path, string json = "")
+        {
+            using var hc = new System.Net.Http.HttpClient();
+            hc.DefaultRequestHeaders.Add("Authorization", "Bearer " + server.Token);
+            var resp = hc.PostAsync(server.Address + path, new System.Net.Http.StringContent(json)).Result;
+            return resp.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>The line of the screen that starts with the text.</summary>
+        public static string Line(string screen, string start) => screen.Split('\n').First(l => l.StartsWith(start));
+
         /// <summary>The VIN the Tops tab shows: the current car.</summary>
         public static string Vin(string screen) => screen.Split('\n').First(l => l.StartsWith("Label Vin: ")).Substring(11);
 

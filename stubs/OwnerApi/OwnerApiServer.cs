@@ -105,10 +105,10 @@ namespace OwnerApi
                 _log.Flush();
             }
             byte[] bytes = Encoding.UTF8.GetBytes(body);
-            ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = "application/json; charset=utf-8";
             try
             {
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = "application/json; charset=utf-8";
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.Close();
             }
@@ -338,10 +338,10 @@ namespace OwnerApi
         /// </summary>
         private (int, string) World(string[] p, JObject json)
         {
-            JObject v = p.Length == 5 ? Find(p[3]) : null;
+            JObject v = p.Length == 4 ? Find(p[2]) : null;
             if (v == null)
                 return (404, Error("not_found"));
-            switch (p[4])
+            switch (p[3])
             {
                 case "sleep":
                     v["state"] = "asleep";

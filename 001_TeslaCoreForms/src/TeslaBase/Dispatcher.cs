@@ -46,7 +46,6 @@ namespace TeslaCoreForms.TeslaBase
         {
             var now = DateTime.Now;
             TimeSpan tp = now - _lastpolling;
-            _lastpolling = now;
             if (tp.TotalMilliseconds < 3000)
             {
                 int delay = 3000 - (int)tp.TotalMilliseconds;
@@ -55,7 +54,8 @@ namespace TeslaCoreForms.TeslaBase
             {
                 LogManager.Instance.LogIt(LogClass.performance, "Dispatcher", tp.TotalMilliseconds.ToString () +" ms");
             }
-
+            // Taken after the sleep, so the next pass is measured from when this wait returned.
+            _lastpolling = DateTime.Now;
 
         }
 
@@ -104,13 +104,13 @@ namespace TeslaCoreForms.TeslaBase
                                             WarningsManager.Instance.HasMoved(VehicleManager.Instance.VehicleDatas[vehicle.Key].drive_state);
                                         }
                                     }
-                                    // und auf redraw triggern
-                                    if (Dispatcher.Instance.DispatcherRefreshEvent != null)
-                                    {
-                                        // The refresh event fires once per vehicle, including
-                                        // offline ones.
-                                        Dispatcher.Instance.DispatcherRefreshEvent(this);
-                                    }
+                                }
+                                // und auf redraw triggern
+                                if (Dispatcher.Instance.DispatcherRefreshEvent != null)
+                                {
+                                    // The refresh event fires once per pass, after every vehicle
+                                    // was read, so a changed value stays marked until the next pass.
+                                    Dispatcher.Instance.DispatcherRefreshEvent(this);
                                 }
                             }
                         }

@@ -34,9 +34,10 @@ namespace TeslaCoreForms.Views
 
             Color c;
             var dic = tb.ToDict();
-            // On the first call, reset the grid to two equal-width columns with no rows.
+            // On the first call, reset the grid to two equal-width columns with no rows and no labels.
             if(!isinitialized)
             {
+                grid.Children.Clear();
                 grid.ColumnDefinitions=new ColumnDefinitionCollection();
                 grid.RowDefinitions = new RowDefinitionCollection();
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width= new GridLength(1, GridUnitType.Star) });
