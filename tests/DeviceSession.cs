@@ -103,7 +103,7 @@ namespace TeslaCoreForms.Tests
             DateTime until = DateTime.Now.AddSeconds(seconds);
             while (true)
             {
-                string screen = Show();
+                string screen = Show() + "\n";
                 if (screen.Contains(text))
                     return screen;
                 if (DateTime.Now > until)

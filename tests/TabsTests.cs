@@ -38,6 +38,7 @@ namespace TeslaCoreForms.Tests
             Assert.Contains("Label headerpower: Time 0", tops);
             Assert.Contains("Pointer power: 11 ", tops);
             Assert.Contains("Label lblbattery: Charge (11kW)", tops);
+            Assert.Contains("GaugeHeader txtpower: 230V\n16A (3)", tops); // phases "2" read as 3
 
             DeviceSession.Post(server, "world/vehicles/" + Id(server, vin) + "/sleep");
             tops = device.ShowUntil("Label Status: asleep", 10);
@@ -54,13 +55,17 @@ namespace TeslaCoreForms.Tests
             using var device = new DeviceSession(server.Start());
             string vin = device.SignInOnline(server);
 
+            int asleep = device.LineCount;
             DeviceSession.Post(server, "world/vehicles/" + Id(server, vin) + "/sleep");
+            device.Send("tap Unlock"); // before the next poll shows it: the sleeping car refuses
+            device.WaitFor("[toast] Failed", 5, asleep);
             device.ShowUntil("Label Status: asleep", 10);
             device.Send("tap Wakeup");
             device.WaitFor("[toast] Wakeup", 5);
             device.ShowUntil("Label Status: online", 10);
             Assert.Equal("online", (string)server.Vehicle(vin)["state"]);
 
+            device.ShowUntil("Button Unlock: Unlock\n", 10);
             int from = device.LineCount;
             device.Send("tap Unlock");
             device.WaitFor("[toast] Unlock", 5, from);
@@ -121,7 +126,7 @@ namespace TeslaCoreForms.Tests
             device.Send("doubletap MainGrid");
             device.ShowUntil("Grid MainGrid:\n  api_version = ", 10);
             string sorted = device.ShowUntil("Grid MainGrid:\n  active = ", 10);
-            var keys = sorted.Split('\n').SkipWhile(l => !l.StartsWith("Grid")).Skip(1).Select(l => l.Trim().Split(' ')[0]).ToList();
+            var keys = sorted.Split('\n').SkipWhile(l => !l.StartsWith("Grid")).Skip(1).Where(l => l != "").Select(l => l.Trim().Split(' ')[0]).ToList();
             Assert.Equal(keys.OrderBy(k => k, StringComparer.CurrentCulture).ToList(), keys);
         }
 

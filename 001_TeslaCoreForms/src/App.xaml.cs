@@ -311,11 +311,13 @@ namespace TeslaCoreForms
         protected override void OnSleep()
         {
             // Handle when your app sleeps
+            TeslaBase.Dispatcher.Instance.BackgroundMode = true;
         }
 
         protected override void OnResume()
         {
             // Handle when your app resumes
+            TeslaBase.Dispatcher.Instance.BackgroundMode = false;
         }
     }
 }

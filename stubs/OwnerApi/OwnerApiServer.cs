@@ -153,7 +153,9 @@ namespace OwnerApi
             }
             if (p.Length == 5 && p[4] == "wake_up" && method == "POST")
             {
-                v["state"] = "online";
+                // A car out of reach stays offline; the answer says so.
+                if ((string)v["state"] != "offline")
+                    v["state"] = "online";
                 return (200, Answer(Summary(v)));
             }
             if (p.Length == 6 && p[4] == "command" && method == "POST")
@@ -334,7 +336,7 @@ namespace OwnerApi
         /// <summary>
         /// POST world/vehicles/{id}/move with any of latitude, longitude, speed, shift_state, heading
         /// and miles (added to the odometer): someone drives the car. POST world/vehicles/{id}/sleep:
-        /// it falls asleep.
+        /// it falls asleep. POST world/vehicles/{id}/offline: it is out of reach and can't be woken.
         /// </summary>
         private (int, string) World(string[] p, JObject json)
         {
@@ -345,6 +347,9 @@ namespace OwnerApi
             {
                 case "sleep":
                     v["state"] = "asleep";
+                    break;
+                case "offline":
+                    v["state"] = "offline";
                     break;
                 case "move":
                     v["state"] = "online";

@@ -100,8 +100,10 @@ namespace TeslaCoreForms.TeslaBase
                                         if (await TeslaApi.Instance.VehicleDataAsync(vehicle.Key))
                                         {
                                             // Movement is checked only after the new data was
-                                            // stored for this vehicle.
-                                            WarningsManager.Instance.HasMoved(VehicleManager.Instance.VehicleDatas[vehicle.Key].drive_state);
+                                            // stored, and only for the current vehicle, whose
+                                            // position armed the warning.
+                                            if (vehicle.Key == VehicleManager.Instance.CurrentVehicleID)
+                                                WarningsManager.Instance.HasMoved(VehicleManager.Instance.VehicleDatas[vehicle.Key].drive_state);
                                         }
                                     }
                                 }
