@@ -33,7 +33,8 @@ namespace TeslaCoreForms.Tests
             }
         }
 
-        public DeviceSession(string ownerApiAddress = null, string dataFolder = null)
+        /// <param name="locale">the phone's language, e.g. de_DE.UTF-8 (comma decimals)</param>
+        public DeviceSession(string ownerApiAddress = null, string dataFolder = null, string locale = null)
         {
             _ownsFolder = dataFolder == null;
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "teslacore-test-" + Guid.NewGuid().ToString("N"));
@@ -47,6 +48,8 @@ namespace TeslaCoreForms.Tests
             };
             if (ownerApiAddress != null)
                 psi.Environment["OWNER_API_ADDRESS"] = ownerApiAddress;
+            if (locale != null)
+                psi.Environment["LC_ALL"] = locale;
             _process = Process.Start(psi);
             _process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add(e.Data); Monitor.PulseAll(_lines); } };
             _process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (_lines) { _lines.Add("[stderr] " + e.Data); Monitor.PulseAll(_lines); } };
@@ -140,6 +143,16 @@ namespace TeslaCoreForms.Tests
             hc.DefaultRequestHeaders.Add("Authorization", "Bearer " + server.Token);
             var resp = hc.PostAsync(server.Address + path, new System.Net.Http.StringContent(json)).Result;
             return resp.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>The stand-in's data file with a change, written to a temporary file.</summary>
+        public static string DataFile(Action<Newtonsoft.Json.Linq.JObject> change)
+        {
+            var data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(OwnerApi.OwnerApiServer.DefaultDataFile));
+            change(data);
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, data.ToString());
+            return file;
         }
 
         /// <summary>The line of the screen that starts with the text.</summary>

@@ -6,11 +6,13 @@ namespace TeslaCoreForms.Tests
 {
     public class MotionTests
     {
-        [Fact]
-        public void MotionWarning_NotifiesAndAlertsWhenTheCarMovesOverOneKm_AndTheNotificationOpens()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("de_DE.UTF-8")] // a phone whose numbers use a decimal comma
+        public void MotionWarning_NotifiesAndAlertsWhenTheCarMovesOverOneKm_AndTheNotificationOpens(string locale)
         {
             using var server = new OwnerApiServer(OwnerApiServer.DefaultDataFile, TextWriter.Null);
-            using var device = new DeviceSession(server.Start());
+            using var device = new DeviceSession(server.Start(), locale: locale);
             string vin = device.SignInOnline(server);
             device.Send("tab 2");
             device.ShowUntil("CheckBox WarnOnMove: [ ]", 10);

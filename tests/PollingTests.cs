@@ -28,6 +28,28 @@ namespace TeslaCoreForms.Tests
         }
 
         [Fact]
+        public void Polling_AfterAPassThatFails_StillWaitsThreeSeconds()
+        {
+            // A car listed without its state makes every pass fail.
+            string file = DeviceSession.DataFile(d => ((Newtonsoft.Json.Linq.JObject)d["vehicles"][1]).Remove("state"));
+            var log = new StringWriter();
+            using var server = new OwnerApiServer(file, log);
+            using var device = new DeviceSession(server.Start());
+            device.ShowUntil("== LoginDialog ==", 20);
+            device.Send("type Loginname " + server.Email);
+            device.Send("type Password " + server.Password);
+            device.Send("tap OK");
+            System.Threading.Thread.Sleep(2000);
+            int before;
+            lock (log) before = log.ToString().Split('\n').Count(l => l.Contains("GET /api/1/vehicles -> "));
+            System.Threading.Thread.Sleep(6500);
+            int after;
+            lock (log) after = log.ToString().Split('\n').Count(l => l.Contains("GET /api/1/vehicles -> "));
+            Assert.InRange(after - before, 1, 4);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void Start_WithAStoredTokenTheServerRefuses_OpensTheLoginDialog()
         {
             string data = Path.Combine(Path.GetTempPath(), "teslacore-test-" + System.Guid.NewGuid().ToString("N"));

@@ -48,6 +48,13 @@ namespace TeslaCoreForms.Tests
             Assert.Equal("True", d["AWD"]);
             Assert.Equal("2016", d["Model Year"]);
 
+            // 'P' is 2023: I, O and Q are skipped. Motor F is dual performance.
+            VINDecoder.Instance.Decode("7SAYGDEF1PF123456");
+            d = VINDecoder.Instance.ToDict();
+            Assert.Equal("Model Y", d["Car Type"]);
+            Assert.Equal("True", d["AWD"]);
+            Assert.Equal("2023", d["Model Year"]);
+
             VINDecoder.Instance.Decode("5yjsa7e26gf654321");
             Assert.Equal("unknown", VINDecoder.Instance.ToDict()["Car Type"]);
         }

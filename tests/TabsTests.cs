@@ -99,7 +99,9 @@ namespace TeslaCoreForms.Tests
         [Fact]
         public void ApiRawData_OpensEachPage_MarksChangesRed_AndSortsOnDoubleTap()
         {
-            using var server = new OwnerApiServer(OwnerApiServer.DefaultDataFile, TextWriter.Null);
+            // The cars report no media state; the vehicle state page still lists the rest.
+            string file = DeviceSession.DataFile(d => { foreach (var v in d["vehicles"]) ((Newtonsoft.Json.Linq.JObject)v["data"]["vehicle_state"]).Remove("media_state"); });
+            using var server = new OwnerApiServer(file, TextWriter.Null);
             using var device = new DeviceSession(server.Start());
             string vin = device.SignInOnline(server);
             device.Send("tab 3");
@@ -128,6 +130,8 @@ namespace TeslaCoreForms.Tests
             string sorted = device.ShowUntil("Grid MainGrid:\n  active = ", 10);
             var keys = sorted.Split('\n').SkipWhile(l => !l.StartsWith("Grid")).Skip(1).Where(l => l != "").Select(l => l.Trim().Split(' ')[0]).ToList();
             Assert.Equal(keys.OrderBy(k => k, StringComparer.CurrentCulture).ToList(), keys);
+            Assert.Contains("SPEED_LIMIT_MODE", keys);
+            File.Delete(file);
         }
 
         [Fact]

@@ -22,6 +22,7 @@ namespace TeslaCoreForms
         int _currentpagenum = 0;
         bool _isinitialized = false;
         bool _message_in_progress = false;
+        readonly object _message_lock = new object();
         bool _firstrefresh = true;
         public App()
         {
@@ -85,9 +86,13 @@ namespace TeslaCoreForms
         /// </summary>
         private void Instance_MessageEvent(object sender, string title, string message)
         {
-            if (!_message_in_progress)
+            // Check and set together, so two messages raised at once can't both pass.
+            lock (_message_lock)
             {
-                ShowMessageBoxAsync(title, message);
+                if (!_message_in_progress)
+                {
+                    ShowMessageBoxAsync(title, message);
+                }
             }
         }
 

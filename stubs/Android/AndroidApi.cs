@@ -400,18 +400,51 @@ namespace Android.App
         public string Description { get; set; }
     }
 
+    /// <summary>
+    /// As on Android, a pending intent is known by its request code and its intent's target, action
+    /// and data, not its extras: asking again for a live one returns it with its first extras. A
+    /// OneShot one is used up by its first send.
+    /// </summary>
     public class PendingIntent
     {
-        private PendingIntent(Android.Content.Intent intent)
+        private static readonly List<PendingIntent> s_live = new List<PendingIntent>();
+        private readonly int _requestCode;
+        private readonly bool _oneShot;
+
+        private PendingIntent(int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
         {
+            _requestCode = requestCode;
             Intent = intent;
+            _oneShot = flags.HasFlag(PendingIntentFlags.OneShot);
         }
 
         public Android.Content.Intent Intent { get; }
 
         public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent(intent);
+            lock (s_live)
+            {
+                PendingIntent live = s_live.FirstOrDefault(p => p._requestCode == requestCode && p.Intent.Component == intent.Component
+                    && p.Intent.Action == intent.Action && Equals(p.Intent.Data?.ToString(), intent.Data?.ToString()));
+                if (live != null)
+                    return live;
+                live = new PendingIntent(requestCode, intent, flags);
+                s_live.Add(live);
+                return live;
+            }
+        }
+
+        /// <summary>The intent to deliver, or null once a OneShot one was used.</summary>
+        public Android.Content.Intent Send()
+        {
+            lock (s_live)
+            {
+                if (!s_live.Contains(this))
+                    return null;
+                if (_oneShot)
+                    s_live.Remove(this);
+                return Intent;
+            }
         }
     }
 

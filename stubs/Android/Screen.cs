@@ -359,7 +359,13 @@ namespace Android.App
                 Print("no notification " + which);
                 return;
             }
-            Activity.PerformNewIntent(n.ContentIntent.Intent);
+            Android.Content.Intent intent = n.ContentIntent.Send();
+            if (intent == null)
+            {
+                Print("notification " + which + " does nothing: its pending intent was used up");
+                return;
+            }
+            Activity.PerformNewIntent(intent);
             Print("ok");
         }
     }

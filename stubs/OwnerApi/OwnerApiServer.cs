@@ -89,7 +89,8 @@ namespace OwnerApi
             {
                 string input = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 JObject json = string.IsNullOrWhiteSpace(input) ? new JObject() : JObject.Parse(input);
-                string[] path = ctx.Request.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                // An empty segment, as in a double slash, names no resource.
+                string[] path = ctx.Request.Url.AbsolutePath.Substring(1).Split('/');
                 string auth = ctx.Request.Headers["Authorization"] ?? "";
                 string token = auth.StartsWith("Bearer ") ? auth.Substring(7) : null;
                 lock (_lock)

@@ -170,7 +170,7 @@ namespace TeslaCoreForms.TeslaBase
         {
             String content = null;
             content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "lat", lat }, { "lon", lon } });
-            this.PostAsyncCommand(token, id, "/command/trigger_homelink", content, CommandAnswerType.commandanswer);
+            this.PostAsyncCommand(token, id, "command/trigger_homelink", content, CommandAnswerType.commandanswer);
         }
 
         public void WindowVent(String token, String id, String lon, String lat)
@@ -189,7 +189,7 @@ namespace TeslaCoreForms.TeslaBase
             // Coordinates are sent as strings. For example, a vent gives
             // {"lat":"..","lon":"..","command":"vent"}.
             content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "lat", lat }, { "lon", lon }, {"command", command } });
-            this.PostAsyncCommand(token, id, "/command/window_control", content, CommandAnswerType.commandanswer);
+            this.PostAsyncCommand(token, id, "command/window_control", content, CommandAnswerType.commandanswer);
         }
 
         public void MaxDefrostOn(String token, String id)

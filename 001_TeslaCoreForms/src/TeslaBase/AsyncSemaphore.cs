@@ -19,7 +19,8 @@ namespace TeslaCoreForms.TeslaBase
             {
                 if (_instance == null)
                 {
-                    _instance = new AsyncSemaphore();
+                    // Only the first of two racing callers stores its instance, so all share one gate.
+                    Interlocked.CompareExchange(ref _instance, new AsyncSemaphore(), null);
                 }
                 return _instance;
             }

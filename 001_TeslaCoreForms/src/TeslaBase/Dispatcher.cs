@@ -60,7 +60,7 @@ namespace TeslaCoreForms.TeslaBase
         }
 
         /// <summary>
-        /// This never returns. Exceptions are logged and the loop carries on.
+        /// This never returns. Exceptions are logged and the loop carries on after the usual pause.
         /// </summary>
         public async Task<bool> DoPollWork()
         {
@@ -138,6 +138,7 @@ namespace TeslaCoreForms.TeslaBase
                 catch (Exception e)
                 {
                     LogManager.Instance.LogIt("Dispatcher", e);
+                    wait();
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace TeslaCoreForms.TeslaBase
             {
                 // The first pair gets "?" and later ones "&", so a=1 and b=2 give "?a=1&b=2"; with
                 // no pairs the address stays unchanged.
-                stringBuilder.Append(str + parameters.AllKeys[i] + "=" + parameters[i]);
+                stringBuilder.Append(str + Uri.EscapeDataString(parameters.AllKeys[i]) + "=" + Uri.EscapeDataString(parameters[i]));
                 str = "&";
             }
             return new Uri(uri + stringBuilder.ToString());

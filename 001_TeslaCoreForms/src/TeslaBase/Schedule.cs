@@ -4,10 +4,12 @@ namespace TeslaCoreForms.TeslaBase
 {
     /// <summary>
     /// Runs a fixed sequence of car commands. Each phase sends one command, and the shared
-    /// command-answer event moves to the next phase or counts a retry.
+    /// command-answer event moves to the next phase or counts a retry. One schedule runs at a
+    /// time, so every answer it hears while running is its own.
     /// </summary>
     public class TeslaSchedule : ISchedule
     {
+        private static readonly object _running = new object();
         protected string _token;
         protected string _id;
         protected System.Threading.CancellationTokenSource _cts;
@@ -33,10 +35,6 @@ namespace TeslaCoreForms.TeslaBase
             _message = message;
 
             _cts = new System.Threading.CancellationTokenSource();
-            // Subscribes to a shared event and is never unsubscribed here, so this instance
-            // receives every answer raised on that event, including answers to other callers'
-            // commands.
-            AsyncPostClient.BTI.PostAsyncCommandEvent += BTI_PostAsyncCommandEvent;
         }
 
         /// <summary>
@@ -85,6 +83,9 @@ namespace TeslaCoreForms.TeslaBase
         }
         public void Execute()
         {
+            System.Threading.Monitor.Enter(_running);
+            // Hears the shared answer event only while it runs, and alone.
+            AsyncPostClient.BTI.PostAsyncCommandEvent += BTI_PostAsyncCommandEvent;
             phase = 0;
             _pending = false;
             try
@@ -109,6 +110,8 @@ namespace TeslaCoreForms.TeslaBase
             }
             finally
             {
+                AsyncPostClient.BTI.PostAsyncCommandEvent -= BTI_PostAsyncCommandEvent;
+                System.Threading.Monitor.Exit(_running);
                 // A phase below MaxPhase means stopping on retries or an exception. The message
                 // reports the phase that did not complete.
                 if (phase < MaxPhase)

@@ -81,6 +81,10 @@ namespace TeslaCoreForms.TeslaBase
                 _error = exc.Message;
                 return false;
             }
+            finally
+            {
+                _busy = false;
+            }
         }
 
         public async Task<bool> CheckToken(string token)

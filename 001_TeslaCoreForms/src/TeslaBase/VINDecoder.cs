@@ -82,6 +82,7 @@ namespace TeslaCoreForms.TeslaBase
             _battery = "unknown";
             _motor = "unknown";
             _factory = "unknown";
+            _safety = "unknown";
             _todict = null;
 
             try
@@ -89,10 +90,22 @@ namespace TeslaCoreForms.TeslaBase
                 //year
                 int dig = vin[9];
                 // The year comes from the 10th character as a letter: 'A' (65) gives 2010. Letters
-                // after 'I' move back one year because 'I' is not used. For example, 'J' (74)
-                // gives 2010 + 9 − 1 = 2018, and 'K' gives 2019.
+                // after 'I', 'O', 'Q' and 'U' move back one year each because those are not used.
+                // For example, 'J' (74) gives 2010 + 9 − 1 = 2018, 'K' gives 2019 and 'P' 2023.
                 _year = 2010 + dig - 65;
                 if (dig > 73) // 'I'
+                {
+                    _year -= 1;
+                }
+                if (dig > 79) // 'O'
+                {
+                    _year -= 1;
+                }
+                if (dig > 81) // 'Q'
+                {
+                    _year -= 1;
+                }
+                if (dig > 85) // 'U'
                 {
                     _year -= 1;
                 }
@@ -119,7 +132,7 @@ namespace TeslaCoreForms.TeslaBase
 
                 // The 8th character also drives the motor switch below. These codes are the ones
                 // that switch labels as dual motor.
-                if ((vin[7] == '2') || (vin[7] == '4') || (vin[7] == 'B') || (vin[7] == 'C') || (vin[7] == 'E'))
+                if ((vin[7] == '2') || (vin[7] == '4') || (vin[7] == 'B') || (vin[7] == 'C') || (vin[7] == 'E') || (vin[7] == 'F'))
                 {
                     _awd = true;
                 }

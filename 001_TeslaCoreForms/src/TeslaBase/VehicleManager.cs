@@ -197,7 +197,7 @@ namespace TeslaCoreForms.TeslaBase
 
         public bool IsSentryModeAvailable()
         {
-            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_state != null) && (CurrentVehicleData.vehicle_state.sentry_mode == "true"))
+            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_state != null) && (CurrentVehicleData.vehicle_state.sentry_mode_available == "true"))
             {
                 return true;
             }
@@ -215,7 +215,7 @@ namespace TeslaCoreForms.TeslaBase
 
         public bool IsModel3()
         {
-            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_config.car_type.ToLower() == "model3"))
+            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_config.car_type?.ToLower() == "model3"))
             {
                 return true;
             }
@@ -396,7 +396,7 @@ namespace TeslaCoreForms.TeslaBase
 
         public bool IsModel3(string id)
         {
-            if ((VehicleDatas != null) && (VehicleDatas.ContainsKey(id)) && (VehicleDatas[id].vehicle_config.car_type.ToLower() == "model3"))
+            if ((VehicleDatas != null) && (VehicleDatas.ContainsKey(id)) && (VehicleDatas[id].vehicle_config.car_type?.ToLower() == "model3"))
             {
                 return true;
             }
@@ -404,7 +404,7 @@ namespace TeslaCoreForms.TeslaBase
         }
         public bool IsModelS(string id)
         {
-            if ((VehicleDatas != null) && (VehicleDatas.ContainsKey(id)) && (VehicleDatas[id].vehicle_config.car_type.ToLower() == "models"))
+            if ((VehicleDatas != null) && (VehicleDatas.ContainsKey(id)) && (VehicleDatas[id].vehicle_config.car_type?.ToLower() == "models"))
             {
                 return true;
             }
@@ -413,7 +413,7 @@ namespace TeslaCoreForms.TeslaBase
 
         public bool IsModelS()
         {
-            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_config.car_type.ToLower() == "models"))
+            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_config.car_type?.ToLower() == "models"))
             {
                 return true;
             }
@@ -422,7 +422,7 @@ namespace TeslaCoreForms.TeslaBase
 
         public bool IsModelX()
         {
-            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_config.car_type.ToLower() == "modelx"))
+            if ((CurrentVehicleData != null) && (CurrentVehicleData.vehicle_config.car_type?.ToLower() == "modelx"))
             {
                 return true;
             }
@@ -431,7 +431,7 @@ namespace TeslaCoreForms.TeslaBase
 
         public bool IsModelX(string id)
         {
-            if ((VehicleDatas != null) && (VehicleDatas.ContainsKey(id)) && (VehicleDatas[id].vehicle_config.car_type.ToLower() == "modelx"))
+            if ((VehicleDatas != null) && (VehicleDatas.ContainsKey(id)) && (VehicleDatas[id].vehicle_config.car_type?.ToLower() == "modelx"))
             {
                 return true;
             }

@@ -79,10 +79,13 @@ namespace TeslaCoreForms.TeslaBase
             }
             else
             {
-                // Clearing the reference position makes a later re-arm record a fresh one.
+                // Clearing the reference position makes a later re-arm record a fresh one, and a
+                // wake answer still pending no longer arms it.
                 _lon = 0;
                 _lat = 0;
                 _movewarning = false;
+                if (_sem == 1)
+                    _sem = 0;
             }
         }
 
@@ -113,14 +116,16 @@ namespace TeslaCoreForms.TeslaBase
                 {
                     if (_sem > 0)
                     {
-                        // Runs for both modes, so arming proximity also overwrites the reference
-                        // position.
-                        _lat = VehicleManager.Instance.CurrentVehicleData.drive_state.GetLat();
-                        _lon = VehicleManager.Instance.CurrentVehicleData.drive_state.GetLon();
+                        // Read for both modes, but only arming the move warning records the
+                        // reference position.
+                        double lat = VehicleManager.Instance.CurrentVehicleData.drive_state.GetLat();
+                        double lon = VehicleManager.Instance.CurrentVehicleData.drive_state.GetLon();
 
 
                         if (_sem == 1)
                         {
+                            _lat = lat;
+                            _lon = lon;
                             _movewarning = true;
                         }
                         else

@@ -75,7 +75,7 @@ namespace TeslaCoreForms.TeslaCoreBase
                 {
                     AddDictItem(label.ToUpper(), "");
                      o = prop.GetValue(this, null);
-                    ((TeslaBaseClass)o).ToDict(_dict);
+                    ((TeslaBaseClass)o)?.ToDict(_dict);
                 }
                 else if (label != "gui_settings" && label != "vehicle_state" && label != "drive_state" && label != "climate_state" && label != "vehicle_config" && label != "charge_state")
                 {

@@ -132,8 +132,13 @@ namespace TeslaCoreForms.TeslaCoreBase
                 decimal hours = Convert.ToDecimal(value, new System.Globalization.CultureInfo("en-US"));
                 int hrs = (int)hours;
 
-                // Rounding can give 60 minutes, e.g. 1.999 hours shows "01:60".
+                // Rounding can give 60 minutes, e.g. 1.999 hours, which carry into the hour: "02:00".
                 int mins = (int)Math.Round((hours - hrs) * 60, 0);
+                if (mins == 60)
+                {
+                    hrs++;
+                    mins = 0;
+                }
 
                 return hrs.ToString("00") + ":" + mins.ToString("00");
             }
@@ -258,24 +263,24 @@ namespace TeslaCoreForms.TeslaCoreBase
             }
         }
         /// <summary>
-        /// Builds a two-column table of each key and value; neither key nor value is HTML-escaped.
+        /// Builds a two-column table of each key and value, both HTML-escaped.
         /// </summary>
         public static string ToHtml(Dictionary<string, string> dict)
         {
             string html = "";
-            html += "< !DOCTYPE html >";
+            html += "<!DOCTYPE html>";
             html += System.Environment.NewLine;
-            html += "< html lang = \"en\" >";
+            html += "<html lang=\"en\">";
             html += System.Environment.NewLine;
-            html += "< head >";
+            html += "<head>";
             html += System.Environment.NewLine;
-            html += "< meta charset = \"utf-8\" >";
+            html += "<meta charset=\"utf-8\">";
             html += System.Environment.NewLine;
-            html += "< title > TeslaCore API Dump </ title >";
+            html += "<title>TeslaCore API Dump</title>";
             html += System.Environment.NewLine;
-            html += "</ head >";
+            html += "</head>";
             html += System.Environment.NewLine;
-            html += "< body >";
+            html += "<body>";
             html += System.Environment.NewLine;
 
             html += "<table>";
@@ -285,11 +290,11 @@ namespace TeslaCoreForms.TeslaCoreBase
                 html += "<tr>";
                 html += System.Environment.NewLine;
                 html += "<th>";
-                html += kvp.Key;
+                html += System.Net.WebUtility.HtmlEncode(kvp.Key);
                 html += "</th>";
                 html += System.Environment.NewLine;
                 html += "<th>";
-                html += kvp.Value;
+                html += System.Net.WebUtility.HtmlEncode(kvp.Value);
                 html += "</th>";
                 html += System.Environment.NewLine;
                 html += "</tr>";
@@ -298,9 +303,9 @@ namespace TeslaCoreForms.TeslaCoreBase
 
             html += "</table>";
             html += System.Environment.NewLine;
-            html += " </ body >";
+            html += "</body>";
             html += System.Environment.NewLine;
-            html += " </ html >";
+            html += "</html>";
 
             return html;
         }

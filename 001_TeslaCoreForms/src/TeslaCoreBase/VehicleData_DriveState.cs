@@ -61,7 +61,7 @@ namespace TeslaCoreForms.TeslaCoreBase
         {
             try
             {
-                return Convert.ToDouble(longitude);
+                return Convert.ToDouble(longitude, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -73,7 +73,7 @@ namespace TeslaCoreForms.TeslaCoreBase
         {
             try
             {
-                return Convert.ToDouble(latitude);
+                return Convert.ToDouble(latitude, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {

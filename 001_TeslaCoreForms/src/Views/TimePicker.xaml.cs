@@ -31,6 +31,8 @@ namespace TeslaCoreForms.Views
             InitializeComponent();
 
             picker.SelectedItem= def.Selected;
+            _selected_hh = Convert.ToInt32(def.Selected[0]);
+            _selected_mm = Convert.ToInt32(def.Selected[1]);
             picker.ItemsSource = def.Times;
             picker.ColumnHeaderText = def.ColumnHeader;
 
@@ -125,9 +127,9 @@ namespace TeslaCoreForms.Views
 
         private async void OK_Clicked(object sender, EventArgs e)
         {
-            // Passes the hour and minute from the last selection change, which stay 0 if the
-            // picker was never moved. The value passed is the scaled slider value, not the raw
-            // one.
+            // Passes the hour and minute from the last selection change, or the pre-selected
+            // default if the picker was never moved. The value passed is the scaled slider value,
+            // not the raw one.
             OnOK(_selected_hh, _selected_mm, range.Value);
             await this.Navigation.PopModalAsync();
         }

@@ -44,18 +44,27 @@ namespace TeslaCoreForms
                 //..ignore.. task is just canceled
                 Release();
             }
+            catch (Exception)
+            {
+                // A failed Execute still gives back its hold on the wake lock.
+                Release();
+                throw;
+            }
         }
 
         void Release()
         {
             try
             {
-                // Runs on both completion and cancellation, so each Init is matched by one
-                // decrement.
-                count--;
-                if (count <= 0)
+                // Runs on completion, failure and cancellation, so each Init is matched by one
+                // decrement. Init and Release may run on different threads at once.
+                lock (this)
                 {
-                    _wakeLock.Release();
+                    count--;
+                    if (count <= 0)
+                    {
+                        _wakeLock.Release();
+                    }
                 }
             }
             catch (Exception)
@@ -76,12 +85,15 @@ namespace TeslaCoreForms
 
             // The wake lock is acquired only when going from zero to one pending task, so
             // overlapping schedules share a single hold.
-            if(count == 0)
+            lock (this)
             {
-                _wakeLock.Acquire();
-            }
+                if(count == 0)
+                {
+                    _wakeLock.Acquire();
+                }
 
-            count++;
+                count++;
+            }
         }
 
 

@@ -46,10 +46,9 @@ namespace TeslaCoreBase.Droid
             intent.PutExtra(TitleKey, title);
             intent.PutExtra(MessageKey, message);
 
-            // Every notification shares request code 0 and the same target activity, so Android
-            // treats their pending intents as one; the OneShot flag also makes a tapped intent
-            // unusable afterwards.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, pendingIntentId, intent, PendingIntentFlags.OneShot);
+            // Each notification's request code follows its id, so Android keeps their pending
+            // intents apart, each with its own extras; OneShot makes only a tapped one unusable.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, pendingIntentId + messageId, intent, PendingIntentFlags.OneShot);
 
             NotificationCompat.Builder builder = new NotificationCompat.Builder(Android.App.Application.Context, channelId)
                 .SetContentIntent(pendingIntent)
