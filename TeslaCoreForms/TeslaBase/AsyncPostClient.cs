@@ -10,15 +10,16 @@ using System.Text;
 namespace TeslaCoreForms.TeslaBase
 {
     /// <summary>
-    /// Two separate instances exist, Instance and BTI. Each has its own HttpClient and its own
-    /// event subscribers, but both share the process-wide semaphore.
+    /// Two separate instances exist, Instance and ScheduleInstance, the one the timer schedules
+    /// use. Each has its own HttpClient and its own event subscribers, but both share the
+    /// process-wide semaphore.
     /// </summary>
     public class AsyncPostClient
     {
         public static readonly String _apiaddress = AsyncGetClient._apiaddress;
         private HttpClient _httpClient;
         private static AsyncPostClient _instance;
-        private static AsyncPostClient _bti;
+        private static AsyncPostClient _scheduleinstance;
         public event PostAsyncCommandEventHandler PostAsyncCommandEvent;
 
         public static AsyncPostClient Instance
@@ -33,15 +34,15 @@ namespace TeslaCoreForms.TeslaBase
             }
         }
 
-        public static AsyncPostClient BTI
+        public static AsyncPostClient ScheduleInstance
         {
             get
             {
-                if (_bti == null)
+                if (_scheduleinstance == null)
                 {
-                    _bti = new AsyncPostClient();
+                    _scheduleinstance = new AsyncPostClient();
                 }
-                return _bti;
+                return _scheduleinstance;
             }
         }
 

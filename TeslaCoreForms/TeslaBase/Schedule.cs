@@ -42,7 +42,7 @@ namespace TeslaCoreForms.TeslaBase
         /// without advancing, so the same phase is sent again. Any answer type clears the pending
         /// flag.
         /// </summary>
-        private void BTI_PostAsyncCommandEvent(object sender, CommandAnswer answer)
+        private void ScheduleInstance_PostAsyncCommandEvent(object sender, CommandAnswer answer)
         {
             switch (answer.commandanswertype) {
                 
@@ -85,7 +85,7 @@ namespace TeslaCoreForms.TeslaBase
         {
             System.Threading.Monitor.Enter(_running);
             // Hears the shared answer event only while it runs, and alone.
-            AsyncPostClient.BTI.PostAsyncCommandEvent += BTI_PostAsyncCommandEvent;
+            AsyncPostClient.ScheduleInstance.PostAsyncCommandEvent += ScheduleInstance_PostAsyncCommandEvent;
             phase = 0;
             _pending = false;
             try
@@ -110,7 +110,7 @@ namespace TeslaCoreForms.TeslaBase
             }
             finally
             {
-                AsyncPostClient.BTI.PostAsyncCommandEvent -= BTI_PostAsyncCommandEvent;
+                AsyncPostClient.ScheduleInstance.PostAsyncCommandEvent -= ScheduleInstance_PostAsyncCommandEvent;
                 System.Threading.Monitor.Exit(_running);
                 // A phase below MaxPhase means stopping on retries or an exception. The message
                 // reports the phase that did not complete.
@@ -151,19 +151,19 @@ namespace TeslaCoreForms.TeslaBase
                     if (phase == 0)
                     {
                         _pending = true;
-                        AsyncPostClient.BTI.Wakeup(_token, _id);
+                        AsyncPostClient.ScheduleInstance.Wakeup(_token, _id);
                     }
 
                     if (phase == 1)
                     {
                         _pending = true;
-                        AsyncPostClient.BTI.SetTemperature(_token, _id, _temp);
+                        AsyncPostClient.ScheduleInstance.SetTemperature(_token, _id, _temp);
                     }
 
                     if (phase == 2)
                     {
                         _pending = true;
-                        AsyncPostClient.BTI.HVACStart(_token, _id);
+                        AsyncPostClient.ScheduleInstance.HVACStart(_token, _id);
                     }
                 }
 
@@ -189,19 +189,19 @@ namespace TeslaCoreForms.TeslaBase
                     if (phase == 0)
                     {
                         _pending = true;
-                        AsyncPostClient.BTI.Wakeup(_token, _id);
+                        AsyncPostClient.ScheduleInstance.Wakeup(_token, _id);
                     }
 
                     if (phase == 1)
                     {
                         _pending = true;
-                        AsyncPostClient.BTI.SetChargeLimit(_token, _id, _limit);
+                        AsyncPostClient.ScheduleInstance.SetChargeLimit(_token, _id, _limit);
                     }
 
                     if (phase == 2)
                     {
                         _pending = true;
-                        AsyncPostClient.BTI.StartCharging(_token, _id);
+                        AsyncPostClient.ScheduleInstance.StartCharging(_token, _id);
                     }
                 }
 

@@ -100,7 +100,7 @@ namespace TeslaCoreForms.TeslaBase
             }
         }
 
-        public void HCACStart(string id)
+        public void HVACStart(string id)
         {
             if (LoginManager.Instance.UD != null)
             {
@@ -108,7 +108,7 @@ namespace TeslaCoreForms.TeslaBase
             }
         }
 
-        public void HCACStop(string id)
+        public void HVACStop(string id)
         {
             if (LoginManager.Instance.UD != null)
             {

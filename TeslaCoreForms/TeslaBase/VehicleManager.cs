@@ -553,7 +553,7 @@ namespace TeslaCoreForms.TeslaBase
         {
             if (!string.IsNullOrEmpty(CurrentVehicleID))
             {
-                TeslaApi.HCACStart(CurrentVehicleID);
+                TeslaApi.HVACStart(CurrentVehicleID);
                 OnVehicleCommandEvent("HVAC Start");
             }
         }
@@ -561,7 +561,7 @@ namespace TeslaCoreForms.TeslaBase
         {
             if (!string.IsNullOrEmpty(CurrentVehicleID))
             {
-                TeslaApi.HCACStop(CurrentVehicleID);
+                TeslaApi.HVACStop(CurrentVehicleID);
                 OnVehicleCommandEvent("HVAC Stop");
             }
         }

@@ -18,7 +18,7 @@ namespace TeslaCoreForms.TeslaBase
         /// Pending request: 0 none, 1 arm move warning, 2 arm proximity warning. Set just before a
         /// wakeup and used by the next command answer.
         /// </summary>
-        private int _sem = 0;
+        private int _pendingwarning = 0;
 
         private bool _movewarning = false;
         private bool _proximitywarning = false;
@@ -69,10 +69,11 @@ namespace TeslaCoreForms.TeslaBase
         {
             if (active)
             {
-                // Without a selected vehicle nothing is armed and _sem is left unchanged.
+                // Without a selected vehicle nothing is armed and _pendingwarning is left
+                // unchanged.
                 if (!string.IsNullOrEmpty(VehicleManager.Instance.CurrentVehicleID))
                 {
-                    _sem = 1;
+                    _pendingwarning = 1;
                     TeslaApi.Instance.Wakeup(VehicleManager.Instance.CurrentVehicleID);
                 }
 
@@ -84,8 +85,8 @@ namespace TeslaCoreForms.TeslaBase
                 _lon = 0;
                 _lat = 0;
                 _movewarning = false;
-                if (_sem == 1)
-                    _sem = 0;
+                if (_pendingwarning == 1)
+                    _pendingwarning = 0;
             }
         }
 
@@ -96,7 +97,7 @@ namespace TeslaCoreForms.TeslaBase
 
                 if (!string.IsNullOrEmpty(VehicleManager.Instance.CurrentVehicleID))
                 {
-                    _sem = 2;
+                    _pendingwarning = 2;
                     TeslaApi.Instance.Wakeup(VehicleManager.Instance.CurrentVehicleID);
                 }
             }
@@ -114,7 +115,7 @@ namespace TeslaCoreForms.TeslaBase
             {
                 if (co.commandanswertype == CommandAnswerType.vehiclestatusanswer)
                 {
-                    if (_sem > 0)
+                    if (_pendingwarning > 0)
                     {
                         // Read for both modes, but only arming the move warning records the
                         // reference position.
@@ -122,7 +123,7 @@ namespace TeslaCoreForms.TeslaBase
                         double lon = VehicleManager.Instance.CurrentVehicleData.drive_state.GetLon();
 
 
-                        if (_sem == 1)
+                        if (_pendingwarning == 1)
                         {
                             _lat = lat;
                             _lon = lon;
@@ -140,7 +141,7 @@ namespace TeslaCoreForms.TeslaBase
 
                 // Reading the drive state failed, so the warning stays off and listeners get
                 // false.
-                if (_sem == 1)
+                if (_pendingwarning == 1)
                 {
                     _movewarning = false;
                     if (HasMovedEvent != null)
@@ -156,11 +157,11 @@ namespace TeslaCoreForms.TeslaBase
                         HasNarrowedEvent(this, false);
                     }
                 }
-                OnMesssageEvent("Error", "Wake up car first");
+                OnMessageEvent("Error", "Wake up car first");
             }
             // Runs for every answer type, so the first answer of any kind clears the pending
             // request.
-            _sem = 0;
+            _pendingwarning = 0;
         }
 
         public void HasMoved(TeslaCoreBase.VehicleData_DriveState vd)
@@ -187,7 +188,7 @@ namespace TeslaCoreForms.TeslaBase
                             }
                             string message = "Attention - vehicle in motion!";
                             MyNotification.Instance.ShowNotification(message);
-                            OnMesssageEvent("Message", message);
+                            OnMessageEvent("Message", message);
                             _movewarning = false;
                             HasMovedEvent?.Invoke(this, false);
                         }
@@ -225,7 +226,7 @@ namespace TeslaCoreForms.TeslaBase
                             }
                             string message = "Attention - vehicle is within a 1000 meters distance! ";
                             MyNotification.Instance.ShowNotification(message);
-                            OnMesssageEvent("Message", message);
+                            OnMessageEvent("Message", message);
                             _proximitywarning = false;
                             HasNarrowedEvent?.Invoke(this, false);
                         }
@@ -235,12 +236,12 @@ namespace TeslaCoreForms.TeslaBase
             }
             catch (Exception)
             {
-                OnMesssageEvent("Error", "Insufficient privileges");
+                OnMessageEvent("Error", "Insufficient privileges");
                 HasNarrowedEvent?.Invoke(this, false);
             }
         }
 
-        private void OnMesssageEvent(string title, string message)
+        private void OnMessageEvent(string title, string message)
         {
             if (MessageEvent != null)
             {
