@@ -99,11 +99,11 @@ namespace TeslaCoreForms.TeslaBase
                 _httpClient.DefaultRequestHeaders.Clear();
                 _httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("TeslaCore");
                 _httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
-                var task = await _httpClient.GetAsync(uri).ConfigureAwait(false);
+                var response = await _httpClient.GetAsync(uri).ConfigureAwait(false);
                 // Any status other than 200 is counted and logged, and the call returns false.
-                if (task.StatusCode == System.Net.HttpStatusCode.OK)
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    String vehicle = task.Content.ReadAsStringAsync().Result;
+                    String vehicle = response.Content.ReadAsStringAsync().Result;
                     if (!String.IsNullOrEmpty(vehicle))
                     {
                         foreach (KeyValuePair<String, Object> kvp in JsonConvert.DeserializeObject<Dictionary<String, Object>>(vehicle))
@@ -121,7 +121,7 @@ namespace TeslaCoreForms.TeslaBase
                 else
                 {
                     Error_HTTP_NOT_OK++;
-                    LogManager.Instance.LogIt(LogClass.unexpected, "AsyncGetClient", task.StatusCode.ToString ());
+                    LogManager.Instance.LogIt(LogClass.unexpected, "AsyncGetClient", response.StatusCode.ToString ());
                 }
             }
             catch (Exception e)

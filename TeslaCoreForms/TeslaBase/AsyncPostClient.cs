@@ -71,26 +71,26 @@ namespace TeslaCoreForms.TeslaBase
 
                 // Commands without parameters still send an empty body labelled application/json.
                 var content = new StringContent(data, Encoding.UTF8, "application/json");
-                var task = await _httpClient.PostAsync(
+                var response = await _httpClient.PostAsync(
                     new Uri(_apiaddress + "api/1/vehicles/" + id + "/" + command), content);
 
                 // For a plain command answer only the status code matters (200 gives true), and
                 // the body is never read.
                 if (ct == CommandAnswerType.commandanswer)
                 {
-                    OnPostAsyncCommandEvent(new CommandAnswer() { commandanswertype = ct, result = (task.StatusCode == HttpStatusCode.OK) });
+                    OnPostAsyncCommandEvent(new CommandAnswer() { commandanswertype = ct, result = (response.StatusCode == HttpStatusCode.OK) });
                     sent = true;
                 }
                 // A status answer carries a vehicle only when the status is 200 and the body has a
                 // "response" key.
-                if (ct == CommandAnswerType.vehiclestatusanswer && task.StatusCode == HttpStatusCode.OK)
+                if (ct == CommandAnswerType.vehiclestatusanswer && response.StatusCode == HttpStatusCode.OK)
                 {
-                    foreach (KeyValuePair<String, Object> kvp in JsonConvert.DeserializeObject<Dictionary<String, Object>>(await task.Content.ReadAsStringAsync()))
+                    foreach (KeyValuePair<String, Object> kvp in JsonConvert.DeserializeObject<Dictionary<String, Object>>(await response.Content.ReadAsStringAsync()))
                     {
                         if (kvp.Key == "response")
                         {
                             Vehicle v = JsonConvert.DeserializeObject<Vehicle>(kvp.Value.ToString());
-                            OnPostAsyncCommandEvent(new CommandAnswer() { commandanswertype = ct, result = (task.StatusCode == HttpStatusCode.OK), vehicle = v });
+                            OnPostAsyncCommandEvent(new CommandAnswer() { commandanswertype = ct, result = (response.StatusCode == HttpStatusCode.OK), vehicle = v });
                             sent = true;
                         }
                     }

@@ -143,9 +143,9 @@ namespace TeslaCoreForms.TeslaBase
         /// </summary>
         public void CalcBattery(string id)
         {
-            double actbl = 0;
-            double acbr = 0;
-            double db = 0;
+            double totallevel = 0;
+            double totalrange = 0;
+            double fullrange = 0;
 
 
             try
@@ -170,54 +170,54 @@ namespace TeslaCoreForms.TeslaBase
                             {
                                 previousOdo = t.odometer;
 
-                                actbl = actbl + t.battery_level;
-                                acbr = acbr + t.battery_range;
+                                totallevel = totallevel + t.battery_level;
+                                totalrange = totalrange + t.battery_range;
                                 i++;
                             }
 
                         }
 
-                        if (actbl > 0)
+                        if (totallevel > 0)
                         {
-                            db = acbr / actbl;
-                            db = db * 100;
+                            fullrange = totalrange / totallevel;
+                            fullrange = fullrange * 100;
 
                             if (_projectedfull.ContainsKey(id))
-                                _projectedfull[id] = Math.Round(db, 2);
+                                _projectedfull[id] = Math.Round(fullrange, 2);
                             else
-                                _projectedfull.Add(id, Math.Round(db, 2));
+                                _projectedfull.Add(id, Math.Round(fullrange, 2));
                         }
 
-                        // With no qualifying snapshot, db stays 0. The current value is then
-                        // stored as 0 and degradation below is left unchanged.
+                        // With no qualifying snapshot, fullrange stays 0. The current value is
+                        // then stored as 0 and degradation below is left unchanged.
                         if (_batterycurrent.ContainsKey(id))
-                            _batterycurrent[id] = Convert.ToInt32(db);
+                            _batterycurrent[id] = Convert.ToInt32(fullrange);
                         else
-                            _batterycurrent.Add(id, Convert.ToInt32(db));
+                            _batterycurrent.Add(id, Convert.ToInt32(fullrange));
 
-                        int[] newep = null;
-                        string[] newm = null;
+                        int[] epatable = null;
+                        string[] modeltable = null;
                         // The checks run in sequence, so if more than one matches, the later table
                         // wins.
                         if (VehicleManager.Instance.IsModel3(id))
                         {
-                            newep = m3epa;
-                            newm = m3model;
+                            epatable = m3epa;
+                            modeltable = m3model;
                         }
                         if (VehicleManager.Instance.IsModelS(id))
                         {
-                            newep = msepa;
-                            newm = msmodel;
+                            epatable = msepa;
+                            modeltable = msmodel;
                         }
                         if (VehicleManager.Instance.IsModelX(id))
                         {
-                            newep = mxepa;
-                            newm = mxmodel;
+                            epatable = mxepa;
+                            modeltable = mxmodel;
                         }
 
-                        if (newep != null && newm != null)
+                        if (epatable != null && modeltable != null)
                         {
-                            for (int k = 0; k < newep.Length; k++)
+                            for (int k = 0; k < epatable.Length; k++)
                             {
                                 // Marked done as soon as a table is tried, even if nothing
                                 // matches, so the BatteryModel getter does not start another
@@ -226,17 +226,17 @@ namespace TeslaCoreForms.TeslaBase
                                 // Allows a margin of 5 above each entry. Example: 250 against 220,
                                 // 240, 264 fails 225 and 245 and fits 269, giving 264. An estimate
                                 // above every entry plus 5 leaves the model unchanged.
-                                if (_batterycurrent[id] <= (newep[k] + 5))
+                                if (_batterycurrent[id] <= (epatable[k] + 5))
                                 {
                                     if (_batterynew.ContainsKey(id))
-                                        _batterynew[id] = newep[k];
+                                        _batterynew[id] = epatable[k];
                                     else
-                                        _batterynew.Add(id, newep[k]);
+                                        _batterynew.Add(id, epatable[k]);
 
                                     if (_batterymodel.ContainsKey(id))
-                                        _batterymodel[id] = newm[k];
+                                        _batterymodel[id] = modeltable[k];
                                     else
-                                        _batterymodel.Add(id, newm[k]);
+                                        _batterymodel.Add(id, modeltable[k]);
 
                                     break;
                                 }
@@ -248,12 +248,12 @@ namespace TeslaCoreForms.TeslaBase
                         {
                             // Percentage lost against the matched new value. Example: 250 against
                             // 264 gives 100 - 94.70 = 5.30.
-                            double dg = Math.Round((100 - ((double)_batterycurrent[id] / Convert.ToDouble(_batterynew[id]) * 100)), 2);
+                            double degradation = Math.Round((100 - ((double)_batterycurrent[id] / Convert.ToDouble(_batterynew[id]) * 100)), 2);
 
                             if (_batterydegradation.ContainsKey(id))
-                                _batterydegradation[id] = dg;
+                                _batterydegradation[id] = degradation;
                             else
-                                _batterydegradation.Add(id, dg);
+                                _batterydegradation.Add(id, degradation);
                         }
                     }
                 }

@@ -69,11 +69,11 @@ namespace TeslaCoreForms.TeslaBase
             try
             {
                 // Uses the China region when the option is set; otherwise the library decides.
-                TeslaAccountRegion tar = TeslaAccountRegion.Unknown;
+                TeslaAccountRegion region = TeslaAccountRegion.Unknown;
                 if (OptionsManager.ChinaLocation)
-                    tar = TeslaAccountRegion.China;
+                    region = TeslaAccountRegion.China;
                 TeslaAuthHelper auth = new TeslaAuthHelper("TeslaCore/1.0");
-                _teslatoken = await auth.AuthenticateAsync(user, pw, null, tar);
+                _teslatoken = await auth.AuthenticateAsync(user, pw, null, region);
                 return true;
             }
             catch (Exception exc)

@@ -172,10 +172,10 @@ namespace TeslaCoreForms.TeslaBase
                 {
                     double newlon = vd.GetLon();
                     double newlat = vd.GetLat();
-                    double a1 = (newlon - _lon);
-                    double a2 = (newlat - _lat);
+                    double dlon = (newlon - _lon);
+                    double dlat = (newlat - _lat);
                     // Identical coordinates skip the distance calculation.
-                    if ((a1 != 0) || (a2 != 0))
+                    if ((dlon != 0) || (dlat != 0))
                     {
                         double dist = calc_distance(_lat, _lon, newlat, newlon);
                         if (dist > 1000)

@@ -51,9 +51,9 @@ namespace TeslaCoreForms.TeslaCoreBase
             LogIt(LogClass.exception, module, ex.ToString());
         }
 
-        public void LogIt(LogClass logClass, string m, string p)
+        public void LogIt(LogClass logClass, string module, string problem)
         {
-            _buglist.Add(new Bugs { module = m, problem = p });
+            _buglist.Add(new Bugs { module = module, problem = problem });
             // Only this method adds entries, so NumEntries always equals the number of entries in
             // the list.
             _numentries++;

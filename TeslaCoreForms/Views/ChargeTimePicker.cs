@@ -9,8 +9,8 @@ namespace TeslaCoreForms.Views
         /// Charge level runs 50 to 100 % in steps of 5, with basis 0 and factor 1, so the shown
         /// value needs no conversion.
         /// </summary>
-        public ChargeTimePicker(double _current) :
-            base("Schedule Charge", "Please select time & charge level", "%", 50, 100, _current, 0, 1, 5)
+        public ChargeTimePicker(double current) :
+            base("Schedule Charge", "Please select time & charge level", "%", 50, 100, current, 0, 1, 5)
         {
         }
 

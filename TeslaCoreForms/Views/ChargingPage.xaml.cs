@@ -18,13 +18,13 @@ namespace TeslaCoreForms.Views
 
         public void Refresh()
         {
-            VehicleData_ChargeState Charge = VehicleManager.Instance.CurrentVehicleData.charge_state;
+            VehicleData_ChargeState charge = VehicleManager.Instance.CurrentVehicleData.charge_state;
 
             if (VehicleManager.Instance.IsOnline())
             {
                 // ProgressBar takes 0 to 1, so a level of 75 becomes 0.75.
-                PBatteryLevel.Progress = Convert.ToDouble(Charge.battery_level) / 100;
-                BatteryLevel.Text = Charge.battery_level + "%";
+                PBatteryLevel.Progress = Convert.ToDouble(charge.battery_level) / 100;
+                BatteryLevel.Text = charge.battery_level + "%";
 
                 // The bar shows remaining capacity, not wear: a degradation of 8 gives progress
                 // 0.92.
@@ -37,7 +37,7 @@ namespace TeslaCoreForms.Views
 
             // Runs even when offline. The returned flag is stored and passed back on the next
             // refresh.
-            _isinitialized = ItemsPageHelper.Instance.Refresh(Charge, MainGrid, _isinitialized, _sorted);
+            _isinitialized = ItemsPageHelper.Instance.Refresh(charge, MainGrid, _isinitialized, _sorted);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace TeslaCoreForms.Views
         /// </summary>
         public bool Refresh(IToDict tb, Grid grid,bool isinitialized,bool sort)
         {
-            int rMax = 0;
+            int row = 0;
 
             Color c;
             var dic = tb.ToDict();
@@ -54,7 +54,7 @@ namespace TeslaCoreForms.Views
                 if (!isinitialized)
                 {
                     // Even rows are black and odd rows dim gray, giving alternate shading.
-                    if (rMax%2==0)
+                    if (row%2==0)
                     {
                         c = Color.Black;
                     }
@@ -77,15 +77,15 @@ namespace TeslaCoreForms.Views
                         FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                     };
                     grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
-                    grid.Children.Add(l1, 0, rMax);
-                    grid.Children.Add(l2, 1, rMax);
+                    grid.Children.Add(l1, 0, row);
+                    grid.Children.Add(l2, 1, row);
                 }
                 else
                 {
-                    // Children were added in pairs, name then value, so row rMax's value label is
-                    // at index rMax*2+1 (row 3 is child 7). This needs the same keys in the same
+                    // Children were added in pairs, name then value, so a row's value label is
+                    // at index row*2+1 (row 3 is child 7). This needs the same keys in the same
                     // order, and the same sort flag, as the first call.
-                    var l = (Label)grid.Children[rMax * 2 + 1];
+                    var l = (Label)grid.Children[row * 2 + 1];
                     // Compare before Text is overwritten below. A changed value turns red and an
                     // unchanged one goes back to white.
                     if (l.Text != dic[item])
@@ -99,7 +99,7 @@ namespace TeslaCoreForms.Views
 
                     l.Text = dic[item];
                 }
-                rMax++;
+                row++;
             }
             return true;
         }

@@ -99,9 +99,9 @@ namespace TeslaCoreForms.Views
         private void Picker_SelectionChanged(object sender, Syncfusion.SfPicker.XForms.SelectionChangedEventArgs e)
         {
             // SelectedItem holds one entry per column, hour first and minute second.
-            var index = picker.SelectedItem as ObservableCollection<object>;
-           _selected_hh = Convert.ToInt32(index[0]);
-           _selected_mm = Convert.ToInt32(index[1]);
+            var selection = picker.SelectedItem as ObservableCollection<object>;
+           _selected_hh = Convert.ToInt32(selection[0]);
+           _selected_mm = Convert.ToInt32(selection[1]);
         }
 
         private void Range_ValueChanged(object sender, ValueChangedEventArgs e)

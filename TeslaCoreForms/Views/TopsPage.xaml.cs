@@ -127,7 +127,7 @@ namespace TeslaCoreForms.Views
                     TempOut.Text = Toolbox.ConvertTemp(cd.outside_temp);
 
                     double battery_level = Convert.ToDouble(cs.battery_level);
-                    double test_power = Convert.ToDouble(ds.power);
+                    double current_power = Convert.ToDouble(ds.power);
 
                     // This raw speed text stays only while charging. The non-charging branch
                     // overwrites it with the converted speed.
@@ -135,11 +135,11 @@ namespace TeslaCoreForms.Views
 
                     // Power colour bands: below 40 green, from 40 to below 80 orange, 80 and above
                     // red.
-                    if (test_power < 40)
+                    if (current_power < 40)
                     {
                         power.Color = Color.Green;
                     }
-                    else if (test_power < 80)
+                    else if (current_power < 80)
                     {
                         power.Color = Color.Orange;
                     }
