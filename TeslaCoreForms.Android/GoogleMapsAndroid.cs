@@ -17,8 +17,7 @@ namespace TeslaCoreForms
              // w asks for walking directions.
              String uri = "google.navigation:q=" + latitude + "," + longitude + "&mode=w";
 
-            var urio = Android.Net.Uri.Parse(uri);
-            Intent intent = new Intent(Intent.ActionView, urio);
+            Intent intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri));
             intent.SetPackage("com.google.android.apps.maps");
             // NewTask is required because the activity is started from the application context,
             // not from an activity.

@@ -157,9 +157,8 @@ namespace TeslaCoreForms.TeslaBase
 
         public void MaxDefrost(String token, String id, Boolean onoff)
         {
-            String content= null;
             // For example, true gives the body {"on":true} with a JSON boolean.
-            content = JsonConvert.SerializeObject(new Dictionary<String, Boolean> { { "on", onoff } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, Boolean> { { "on", onoff } });
             this.PostAsyncCommand(token, id, "command/set_preconditioning_max", content, CommandAnswerType.commandanswer);
         }
 
@@ -169,8 +168,7 @@ namespace TeslaCoreForms.TeslaBase
         /// </summary>
         public void Homelink(String token, String id, String lon, String lat)
         {
-            String content = null;
-            content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "lat", lat }, { "lon", lon } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "lat", lat }, { "lon", lon } });
             this.PostAsyncCommand(token, id, "command/trigger_homelink", content, CommandAnswerType.commandanswer);
         }
 
@@ -186,10 +184,9 @@ namespace TeslaCoreForms.TeslaBase
 
         public void Window(String token, String id, String lon, String lat, String command)
         {
-            String content = null;
             // Coordinates are sent as strings. For example, a vent gives
             // {"lat":"..","lon":"..","command":"vent"}.
-            content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "lat", lat }, { "lon", lon }, {"command", command } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "lat", lat }, { "lon", lon }, {"command", command } });
             this.PostAsyncCommand(token, id, "command/window_control", content, CommandAnswerType.commandanswer);
         }
 
@@ -225,10 +222,9 @@ namespace TeslaCoreForms.TeslaBase
 
         private void Sentry(String token, String id, String truefalse)
         {
-            String content = null;
             // The flag is sent as quoted text, for example {"on":"true"}, unlike MaxDefrost, which
             // sends a JSON boolean.
-            content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "on", truefalse } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "on", truefalse } });
             this.PostAsyncCommand(token, id, "command/set_sentry_mode", content, CommandAnswerType.commandanswer);
         }
 
@@ -253,9 +249,8 @@ namespace TeslaCoreForms.TeslaBase
 
         public void ActuateTrunkFrunk(String token, String id, String ft)
         {
-            String content = null;
             // Only "front" or "rear" is passed by the wrappers below.
-            content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "which_trunk", ft } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, String> { { "which_trunk", ft } });
             this.PostAsyncCommand(token, id, "command/actuate_trunk", content, CommandAnswerType.commandanswer);
         }
 
@@ -271,18 +266,16 @@ namespace TeslaCoreForms.TeslaBase
 
         public void SetTemperature(String token, String id, double temp)
         {
-            String content = null;
             // One value sets both sides. For example, 21.5 gives
             // {"driver_temp":21.5,"passenger_temp":21.5}.
-            content = JsonConvert.SerializeObject(new Dictionary<String, double> { { "driver_temp", temp }, { "passenger_temp", temp } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, double> { { "driver_temp", temp }, { "passenger_temp", temp } });
             this.PostAsyncCommand(token, id, "command/set_temps", content, CommandAnswerType.commandanswer);
         }
 
         public void SetChargeLimit(String token, String id, int limit)
         {
-            String content = null;
             // The value is sent unchecked. For example, 80 gives {"percent":80}.
-            content = JsonConvert.SerializeObject(new Dictionary<String, int> { { "percent", limit } });
+            String content = JsonConvert.SerializeObject(new Dictionary<String, int> { { "percent", limit } });
             this.PostAsyncCommand(token, id, "command/set_charge_limit", content, CommandAnswerType.commandanswer);
         }
     }

@@ -71,7 +71,7 @@ namespace TeslaCoreForms.TeslaBase
         /// </summary>
         public bool IsFirstlogin()
         {
-            return !FileManager.Exists("UserData");
+            return !FileManager.Exists(FileManager.UserdataFile);
         }
 
         public bool HasInternetConnection()
@@ -111,7 +111,7 @@ namespace TeslaCoreForms.TeslaBase
                     _ud.date = TeslaLogin.Instance.TeslaToken.CreatedAt.ToString();
                     _ud.expiredate = TeslaLogin.Instance.TeslaToken.TokenExpiryDate.ToString();
 
-                    FileManager.SaveEncrypted(_ud, "UserData");
+                    FileManager.SaveEncrypted(_ud, FileManager.UserdataFile);
                 }
                 return res;
             }
@@ -137,15 +137,13 @@ namespace TeslaCoreForms.TeslaBase
                 token = token
             };
             TeslaLogin.Instance.Reset();
-            bool result = false;
-
-            result = TeslaLogin.Instance.CheckToken(_ud.token).Result;
+            bool result = TeslaLogin.Instance.CheckToken(_ud.token).Result;
 
             if (result)
             {
                 _ud.token = token;
                 _ud.date = Toolbox.DateTime_ToString(DateTime.UtcNow);
-                FileManager.SaveEncrypted(_ud, "UserData");
+                FileManager.SaveEncrypted(_ud, FileManager.UserdataFile);
             }
 
             return result;
@@ -159,7 +157,7 @@ namespace TeslaCoreForms.TeslaBase
             {
                 // Reuses the in-memory user if present, otherwise loads the encrypted file. A
                 // missing user or an empty token yields false.
-                _ud = _ud ?? (UserData)FileManager.LoadEncrypted(typeof(UserData), "UserData");
+                _ud = _ud ?? FileManager.LoadEncrypted(typeof(UserData), FileManager.UserdataFile);
                 if (_ud != null && !string.IsNullOrEmpty(_ud.token))
                 {
                     result = TeslaLogin.Instance.CheckToken(_ud.token).Result;

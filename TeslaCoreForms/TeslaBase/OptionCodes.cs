@@ -26,9 +26,7 @@ namespace TeslaCoreForms.TeslaBase
         public static Dictionary<string, string> CheckCodes(string codes_tocheck)
         {
             Dictionary<string, string> res_dic = new Dictionary<string, string>();
-            string[] codes_arr = new string[0];
-
-            codes_arr = codes_tocheck.Split(',');
+            string[] codes_arr = codes_tocheck.Split(',');
 
             foreach (var item in codes_arr)
             {

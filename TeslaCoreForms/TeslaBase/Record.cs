@@ -352,7 +352,7 @@ namespace TeslaCoreForms.TeslaBase
                 {
                     _tlist = new List<Trace>();
                     // An unreadable file falls back to an empty history.
-                    _tlist = (List<Trace>)FileManager.Load(_tlist, "Trace");
+                    _tlist = (List<Trace>)FileManager.Load(_tlist, FileManager.TraceFile);
                 }
                 catch (Exception)
                 {

@@ -28,8 +28,7 @@ namespace TeslaCoreForms.Views
 
                 // The bar shows remaining capacity, not wear: a degradation of 8 gives progress
                 // 0.92.
-                var value = (100d - Record.Instance.BatteryDegradation) / 100d;
-                PDegradationLevel.Progress = (double)value;
+                PDegradationLevel.Progress = (100d - Record.Instance.BatteryDegradation) / 100d;
                 Degradation.Text = Record.Instance.BatteryModel + "/" + Record.Instance.BatteryDegradation + "%";
 
                 ProjectedFull.Text = Toolbox.ConvertMiles(Record.Instance.ProjectedFull).ToString();
