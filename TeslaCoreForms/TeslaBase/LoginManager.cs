@@ -6,7 +6,7 @@ namespace TeslaCoreForms.TeslaBase
 {
     /// <summary>
     /// Holds the signed-in user's credentials and token in memory. They are written to the
-    /// encrypted "UserData" file only after a successful login or token check.
+    /// Base64-encoded "UserData" file only after a successful login or token check.
     /// </summary>
     public class LoginManager
     {
@@ -111,7 +111,7 @@ namespace TeslaCoreForms.TeslaBase
                     _ud.date = TeslaLogin.Instance.TeslaToken.CreatedAt.ToString();
                     _ud.expiredate = TeslaLogin.Instance.TeslaToken.TokenExpiryDate.ToString();
 
-                    FileManager.SaveEncrypted(_ud, FileManager.UserdataFile);
+                    FileManager.SaveEncoded(_ud, FileManager.UserdataFile);
                 }
                 return res;
             }
@@ -143,7 +143,7 @@ namespace TeslaCoreForms.TeslaBase
             {
                 _ud.token = token;
                 _ud.date = Toolbox.DateTime_ToString(DateTime.UtcNow);
-                FileManager.SaveEncrypted(_ud, FileManager.UserdataFile);
+                FileManager.SaveEncoded(_ud, FileManager.UserdataFile);
             }
 
             return result;
@@ -155,9 +155,9 @@ namespace TeslaCoreForms.TeslaBase
             // Returns false without loading anything while another login is flagged as running.
             if (!_logininprogress)
             {
-                // Reuses the in-memory user if present, otherwise loads the encrypted file. A
+                // Reuses the in-memory user if present, otherwise loads the encoded file. A
                 // missing user or an empty token yields false.
-                _ud = _ud ?? FileManager.LoadEncrypted(typeof(UserData), FileManager.UserdataFile);
+                _ud = _ud ?? FileManager.LoadEncoded(typeof(UserData), FileManager.UserdataFile);
                 if (_ud != null && !string.IsNullOrEmpty(_ud.token))
                 {
                     result = TeslaLogin.Instance.CheckToken(_ud.token).Result;

@@ -49,7 +49,7 @@ namespace TeslaCoreForms.TeslaCoreBase
             }
         }
 
-        public static void SaveEncrypted(UserData u, string filename)
+        public static void SaveEncoded(UserData u, string filename)
         {
             UserData u1 = new UserData();
             u1.email = Base64Encode(u.email);
@@ -62,7 +62,7 @@ namespace TeslaCoreForms.TeslaCoreBase
             Save(u1, filename);
         }
 
-        public static UserData LoadEncrypted(Type type, string filename)
+        public static UserData LoadEncoded(Type type, string filename)
         {
             UserData ud = (UserData)Load(type, filename);
             if (ud != null)
